@@ -1,0 +1,9 @@
+using MPenChartEditor.Model.Business;
+
+namespace MPenChartEditor.Database.DAO
+{
+    public class PenChartStickerCategoryDao : BaseDao<StickerCategory>
+    {
+        public PenChartStickerCategoryDao(): base("PenChartStickerCategory") { }
+    }
+}
