@@ -63,6 +63,8 @@ namespace MPenChartEditor.Common
             public static readonly string FailChangeSchema = "의사랑 모바일 서버 관련 테이블을 변경 하는 중에 오류가 발생하였습니다. 의사랑 프로그램을 모두 종료하신 후 툴을 재 실행하여 주시기 바랍니다.";
             public static readonly string FailFillTable = "의사랑 모바일 서버 관련 데이터를 입력 하는 중에 오류가 발생하였습니다. (주)유비케어나 담당 영업사원에게 연락바랍니다.";
             public static readonly string LimitSelectedFileCount = "최대 10개의 파일만 등록할 수 있습니다.";
+            public static readonly string SaveImageCompleted = "{0}개의 이미지가 저장되었습니다.";
+            public static readonly string Over10MBImage = "10MB 이상의 이미지는 등록할 수 없습니다.\r\n{0}";
         }
 
         public static class Numbers
@@ -107,6 +109,8 @@ namespace MPenChartEditor.Common
             public static readonly string PgPort = "PGPort";
             public static readonly string Confirm = "확인";
             public static readonly string PenChartImage = "진료이미지";
+            public static readonly string NewDocument = "새 문서";
+            public static readonly string CreateDocument = "문서 생성";
         }
 
         public static class PenChart

@@ -6,7 +6,7 @@ namespace MPenChartEditor.Util
     public static class DatabaseUtil
     {
         #region QuotedString
-        public static string QuotedString(object value)
+        public static string QuotedString(this object value)
         {
             if (value == null)
             {

@@ -1,4 +1,3 @@
-using MPenChartEditor.Business.Common;
 using MPenChartEditor.Business.Workflow;
 using MPenChartEditor.Common;
 using MPenChartEditor.Database.Factory;

@@ -4,7 +4,7 @@ using MPenChartEditor.Model.Business;
 using MPenChartEditor.Business.Service;
 using MPenChartEditor.Common;
 using System;
-using MPenChartEditor.Common.Constants;
+using static MPenChartEditor.Common.Constants;
 using MPenChartEditor.Util;
 using System.Collections.Generic;
 using MPenChartEditor.Database.Factory;

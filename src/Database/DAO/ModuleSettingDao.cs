@@ -1,4 +1,4 @@
-using MPenChartEditor.Common.Constants;
+using static MPenChartEditor.Common.Constants;
 using MPenChartEditor.Database.Factory;
 using MPenChartEditor.Model.Database;
 using MPenChartEditor.Util;

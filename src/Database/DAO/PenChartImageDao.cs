@@ -1,5 +1,4 @@
 using MPenChartEditor.Database.Factory;
-using MPenChartEditor.Model.Business;
 using MPenChartEditor.Model.Database;
 using MPenChartEditor.Util;
 using System;

@@ -1,5 +1,5 @@
 using Dapper;
-using MPenChartEditor.Common.Constants;
+using static MPenChartEditor.Common.Constants;
 using MPenChartEditor.Database.Factory;
 using MPenChartEditor.Model.Business;
 using MPenChartEditor.Util;

@@ -1,0 +1,7 @@
+namespace MPenChartEditor.Model.Database
+{
+    public class SysTable
+    {
+        public string TableName { get; set; }
+    }
+}
