@@ -58,7 +58,7 @@ CREATE TABLE IF NOT EXISTS PenChartSticker (
     CreatedUserID VARCHAR(50),
     ImagePath TEXT,
     ThumbnailPath TEXT,
-    UsedAt VARCHAR(30)
+    UsedAt VARCHAR(30) DEFAULT ''
 );
 
 CREATE TABLE IF NOT EXISTS PenChartDefaultSticker (
@@ -66,5 +66,5 @@ CREATE TABLE IF NOT EXISTS PenChartDefaultSticker (
     CategoryId INTEGER,
     ImagePath TEXT,
     ThumbnailPath TEXT,
-    UsedAt VARCHAR(30)
+    UsedAt VARCHAR(30) DEFAULT ''
 );

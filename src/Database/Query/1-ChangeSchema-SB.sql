@@ -68,7 +68,7 @@ BEGIN
             CreatedUserID VARCHAR(50),
             ImagePath LONG VARCHAR,
             ThumbnailPath LONG VARCHAR,
-            UsedAt VARCHAR(30)
+            UsedAt VARCHAR(30) DEFAULT ''
         );
     END IF;
 
@@ -78,7 +78,7 @@ BEGIN
             CategoryId INTEGER,
             ImagePath LONG VARCHAR,
             ThumbnailPath LONG VARCHAR,
-            UsedAt VARCHAR(30)
+            UsedAt VARCHAR(30) DEFAULT ''
         );
     END IF;
 END
