@@ -52,10 +52,10 @@ namespace MPenChartEditor.Business.Bridge
                 switch (TypeValue.ElementIdFilterTypes[selectedTypeBtnId])
                 {
                     case FilterType.ShowChart:
-                        documentList = documentList.Where(x => x.Type == DocumentType.Chart.ToString()).ToList();
+                        documentList = documentList.Where(x => x.Type == TypeValue.DocumentTypeName[DocumentType.Chart]).ToList();
                         break;
                     case FilterType.ShowConsent:
-                        documentList = documentList.Where(x => x.Type == DocumentType.Consent.ToString()).ToList();
+                        documentList = documentList.Where(x => x.Type == TypeValue.DocumentTypeName[DocumentType.Consent]).ToList();
                         break;
                 }
 

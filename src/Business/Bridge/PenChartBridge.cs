@@ -337,7 +337,7 @@ namespace MPenChartEditor.Business.Bridge
                 string name = _mainForm.GetArgument().UserId;
                 var options = new QueryOptions()
                 {
-                    Filter = new { name },
+                    Filter = new { CreatedUserID = name },
                     OrderBy = "ID DESC"
                 };
                 return JsonConvert.SerializeObject(_penChartWorkflow.GetCategories(options));
@@ -356,7 +356,7 @@ namespace MPenChartEditor.Business.Bridge
                 string name = _mainForm.GetArgument().UserId;
                 var options = new QueryOptions()
                 {
-                    Filter = new { name },
+                    Filter = new { CreatedUserID = name },
                     OrderBy = "usedAt DESC",
                     Limit = 4,
                     Offset = 0
@@ -544,7 +544,7 @@ namespace MPenChartEditor.Business.Bridge
                 string name = _mainForm.GetArgument().UserId;
                 var options = new QueryOptions()
                 {
-                    Filter = new { name, categoryId },
+                    Filter = new { CreatedUserID = name, categoryId },
                     OrderBy = "usedAt DESC"
                 };
                 return JsonConvert.SerializeObject(_penChartWorkflow.GetStickersByCategoryId(options));

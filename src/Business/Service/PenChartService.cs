@@ -353,9 +353,9 @@ namespace MPenChartEditor.Business.Service
 
         public int UpdatePenChartStickerUsedAt(StickerImage sticker, bool isDefault)
         {
-            // UsedAt is stored as a quoted string taken from local time. It has to stay parseable
-            // by the DateTime.TryParse in GetCategoryImagesLatest.
-            sticker.UsedAt = DatabaseUtil.QuotedString(DateTime.Now, true);
+            // UsedAt is stored as plain text taken from local time, which BaseDao quotes. It has to
+            // stay parseable by the DateTime.TryParse in GetCategoryImagesLatest.
+            sticker.UsedAt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
             return _penChartStickerDao.UpdateUsedAt(sticker, isDefault);
         }
     }

@@ -430,7 +430,7 @@ namespace MPenChartEditor.Business.Workflow
                     return false;
                 }
 
-                var originImagePath = Path.Combine(Uris.FilesTmpPath, PenChart.UBRSServiceCode, model.ImageUBRSPath);
+                var originImagePath = Path.Combine(Uris.FilesTmpPath, model.ImageUBRSPath);
 
                 if (File.Exists(originImagePath))
                 {
@@ -443,7 +443,7 @@ namespace MPenChartEditor.Business.Workflow
 
                 UBRSUtil.DeleteFile(PenChart.UBRSServiceCode, model.ImageUBRSPath);
 
-                var thumbnailFilePath = Path.Combine(Uris.FilesTmpPath, PenChart.UBRSServiceCode, model.ThumbnailUBRSPath);
+                var thumbnailFilePath = Path.Combine(Uris.FilesTmpPath, model.ThumbnailUBRSPath);
 
                 if (File.Exists(thumbnailFilePath))
                 {

@@ -1,0 +1,239 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IdentityModel.Tokens.Jwt;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using MPenChartEditor.Business;
+using MPenChartEditor.Business.Bridge;
+using MPenChartEditor.Business.Workflow;
+using MPenChartEditor.Common;
+using MPenChartEditor.Util;
+using MPenChartEditor.View.Forms;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace MPenChartEditor.Tests
+{
+    [Collection(StandInCollection.Name)]
+    public class DocumentTests
+    {
+        private const string ListPage = "webViewList";
+        private const string EditorPage = "webViewPenChart";
+        private readonly PenChartWorkflow _workflow = new PenChartWorkflow();
+
+        private static List<DocumentList> Rows(string json)
+        {
+            return JsonConvert.DeserializeObject<List<DocumentList>>(json);
+        }
+
+        [Fact]
+        public void DocumentList_PostsThePatientsDocuments_ThatSortAndFilteringFiltersAndSorts()
+        {
+            var chart = TestFiles.NewDocument(DocumentType.Chart, "목록 차트 B");
+            var consent = TestFiles.NewDocument(DocumentType.Consent, "목록 동의서 A");
+
+            using (var mainForm = Ui.OpenMainForm())
+            {
+                mainForm.RefreshDocumentList();
+
+                var posted = Ui.Messages(mainForm, ListPage, "documentList").Last().ToString();
+                var chartRow = Rows(posted).Single(r => r.Id == chart.Id);
+                Assert.Equal(("목록 차트 B", "CHART_FORM", "김의사", 0), (chartRow.Name, chartRow.Type, chartRow.DoctorInfo, chartRow.Version));
+                Assert.Equal(CryptUtil.DecryptString(chart.Thumbnail), chartRow.UBRSPath);
+
+                var bridge = Ui.Bridge<ListBridge>(mainForm, ListPage);
+                var charts = Rows(bridge.SortAndFiltering(posted, "btn-type-chart", "updatedAt", "desc", null));
+                var consents = Rows(bridge.SortAndFiltering(posted, "btn-type-consent", "updatedAt", "desc", null));
+                Assert.Contains(charts, r => r.Id == chart.Id);
+                Assert.All(charts, r => Assert.Equal("CHART_FORM", r.Type));
+                Assert.Contains(consents, r => r.Id == consent.Id);
+                Assert.All(consents, r => Assert.Equal("CONSENT_FORM", r.Type));
+
+                var ascending = Rows(bridge.SortAndFiltering(posted, "btn-type-all", "docName", "asc", "목록 "));
+                var descending = Rows(bridge.SortAndFiltering(posted, "btn-type-all", "docName", "desc", "목록 "));
+                Assert.Equal(new[] { consent.Id, chart.Id }, ascending.Select(r => r.Id));
+                Assert.Equal(new[] { chart.Id, consent.Id }, descending.Select(r => r.Id));
+            }
+        }
+
+        [Fact]
+        public void OpenDocument_MarksItModifying_AndGetServerInfoDescribesIt()
+        {
+            var first = TestFiles.NewDocument(DocumentType.Chart, "열기 1");
+            var second = TestFiles.NewDocument(DocumentType.Consent, "열기 2");
+
+            using (var mainForm = Ui.OpenMainForm())
+            {
+                var bridge = Ui.Bridge<ListBridge>(mainForm, ListPage);
+
+                bridge.SetDocument(first.Id);
+                Assert.True(_workflow.GetPenChartDocument(first.Id).Modifying);
+                Assert.Equal(Constants.Uris.MPenChart, Ui.Page(mainForm, EditorPage).Source);
+
+                bridge.SetDocument(second.Id);
+                Assert.False(_workflow.GetPenChartDocument(first.Id).Modifying);
+                Assert.Equal(StandInFixture.UserId, _workflow.GetPenChartDocument(second.Id).ModifyingUserID);
+
+                var info = JObject.Parse(Ui.Bridge<PenChartBridge>(mainForm, EditorPage).getServerInfo());
+                Assert.Equal(("127.0.0.1", "8090", StandInFixture.PatientNumber, second.Id, "CONSENT_FORM"),
+                    ((string)info["IpAddress"], (string)info["PortNumber"], (string)info["PatientNumber"], (int)info["DocumentId"], (string)info["DocType"]));
+                Assert.Contains(new JwtSecurityTokenHandler().ReadJwtToken((string)info["Token"]).Claims, c => c.Type == "uId" && c.Value == StandInFixture.UserId);
+
+                mainForm.Close();
+                Assert.False(_workflow.GetPenChartDocument(second.Id).Modifying);
+            }
+        }
+
+        [Fact]
+        public void NewDocument_FromTheChosenChartSample_StoresItsFilesAndRow_AndNothingWithoutAChoice()
+        {
+            using (var mainForm = Ui.OpenMainForm())
+            {
+                Ui.Bridge<ListBridge>(mainForm, ListPage).NewDocument("btn-type-chart");
+
+                var form = (FormNewDocument)Application.OpenForms["FormNewDocument"];
+                var samples = (ListBox)form.Controls.Find("lstSampleDoc", true).Single();
+                var create = (Button)form.Controls.Find("btnCreate", true).Single();
+                Ui.WaitUntil(() => samples.Items.Count > 0);
+                var sample = samples.Items.Cast<Model.Business.PenChartSampleDoc>().Single();
+                Assert.Equal(DocumentType.Chart, sample.Type);
+                var before = _workflow.GetPenChartDocuments(StandInFixture.PatientNumber).Count();
+
+                Ui.AnswerNextDialog(DialogResult.OK);
+                create.PerformClick();
+                Assert.Equal(before, _workflow.GetPenChartDocuments(StandInFixture.PatientNumber).Count());
+
+                samples.SelectedIndex = 0;
+                create.PerformClick();
+
+                var created = _workflow.GetPenChartDocuments(StandInFixture.PatientNumber).OrderBy(d => d.Id).Last();
+                Assert.Equal((DocumentType.Chart, StandInFixture.PatientNumber, sample.Id, 0), (created.Type, created.PatientNumber, created.SampleDocID, created.Version));
+                foreach (var path in new[] { CryptUtil.DecryptString(created.PdfLocation), CryptUtil.DecryptString(created.Thumbnail) })
+                {
+                    Assert.True(File.Exists(TestFiles.LocalPath(path)));
+                    Assert.True(File.Exists(TestFiles.StorePath(path)));
+                }
+                Assert.True(form.IsDisposed);
+                Assert.Contains(Ui.Messages(mainForm, ListPage, "documentList").Last(), row => (int)row["Id"] == created.Id);
+            }
+        }
+
+        [Fact]
+        public void SampleForms_ForTheEditorPage_ListBothWithThumbnails_AndGiveThePdf()
+        {
+            using (var mainForm = Ui.OpenMainForm())
+            {
+                var bridge = Ui.Bridge<PenChartBridge>(mainForm, EditorPage);
+                var samples = JArray.Parse(bridge.getSampleDocs());
+                var samplesPath = Path.Combine(StandInFixture.Root, "stubs", "samples");
+
+                Assert.Equal(new[] { "진료 차트", "시술 동의서" }, samples.Select(s => (string)s["name"]));
+                Assert.Equal(Convert.ToBase64String(File.ReadAllBytes(Path.Combine(samplesPath, "chart.jpg"))), (string)samples[0]["thumbnail"]);
+                Assert.Equal(Convert.ToBase64String(File.ReadAllBytes(Path.Combine(samplesPath, "consent.pdf"))), bridge.getSampleDoc((int)samples[1]["id"]));
+            }
+        }
+
+        [Fact]
+        public void Save_RaisesTheVersion_KeepsTheHistory_StoresPdfAndThumbnail_ButNotOverADocumentSavedElsewhere()
+        {
+            var document = TestFiles.NewDocument(DocumentType.Chart, "저장");
+            var pdf = TestFiles.Pdf(Color.Red, Color.Blue);
+            var base64 = Convert.ToBase64String(pdf);
+
+            using (var mainForm = Ui.OpenMainForm())
+            {
+                Ui.Bridge<ListBridge>(mainForm, ListPage).SetDocument(document.Id);
+                var bridge = Ui.Bridge<PenChartBridge>(mainForm, EditorPage);
+
+                bridge.startSavePdf();
+                bridge.savingPdf("data:application/pdf;base64," + base64.Substring(0, 400));
+                bridge.savingPdf(base64.Substring(400));
+                bridge.endSavePdf();
+                Ui.WaitUntil(() => Ui.AlertText == Constants.Messages.SaveCompleted && FormAlert.Instance.Visible);
+
+                var saved = _workflow.GetPenChartDocument(document.Id);
+                Assert.Equal(1, saved.Version);
+                Assert.Equal((0, CryptUtil.DecryptString(document.PdfLocation)), (saved.OrderedFileHistory.Single().Version, saved.OrderedFileHistory.Single().DocumentFile));
+                Assert.Equal(pdf, File.ReadAllBytes(TestFiles.StorePath(CryptUtil.DecryptString(saved.PdfLocation))));
+                Assert.True(File.Exists(TestFiles.StorePath(CryptUtil.DecryptString(saved.Thumbnail))));
+                Assert.Equal(1, (int)Ui.Messages(mainForm, ListPage, "changeDocument").Last()["Version"]);
+
+                var savedElsewhere = new PenChartWorkflow().SaveDocumentFile(saved, new List<string> { base64 });
+                bridge.startSavePdf();
+                bridge.savingPdf(base64);
+                bridge.endSavePdf();
+                Ui.WaitUntil(() => Ui.AlertText == Constants.Messages.DocumentChanged);
+
+                Assert.Equal((2, savedElsewhere.PdfLocation), (_workflow.GetPenChartDocument(document.Id).Version, _workflow.GetPenChartDocument(document.Id).PdfLocation));
+                Ui.WaitUntil(() => mainForm.GetSelectedDocument().PenChartDocument.Version == 2);
+            }
+        }
+
+        [Fact]
+        public void Split_OverwritesTheFirstPart_AndAddsTheSecondAsANewDocument()
+        {
+            var name = $"분철 {Guid.NewGuid():N}";
+            var document = TestFiles.NewDocument(DocumentType.Chart, name);
+            var first = TestFiles.Pdf(Color.Red);
+            var second = TestFiles.Pdf(Color.Blue, Color.Green);
+
+            using (var mainForm = Ui.OpenMainForm())
+            {
+                Ui.Bridge<ListBridge>(mainForm, ListPage).SetDocument(document.Id);
+                Ui.Bridge<PenChartBridge>(mainForm, EditorPage).subDividing("data:application/pdf;base64," + Convert.ToBase64String(first), Convert.ToBase64String(second));
+                Ui.WaitUntil(() => Ui.AlertText == Constants.Messages.DivideCompleted);
+
+                var documents = _workflow.GetPenChartDocuments(StandInFixture.PatientNumber).ToList();
+                var firstPart = documents.Single(d => d.Id == document.Id);
+                var secondPart = documents.Single(d => d.PdfName == name + "-2");
+                Assert.Equal(name + "-1", firstPart.PdfName);
+                Assert.Equal(first, File.ReadAllBytes(TestFiles.StorePath(CryptUtil.DecryptString(firstPart.PdfLocation))));
+                Assert.Equal(second, File.ReadAllBytes(TestFiles.StorePath(CryptUtil.DecryptString(secondPart.PdfLocation))));
+                Assert.True(File.Exists(TestFiles.StorePath(CryptUtil.DecryptString(secondPart.Thumbnail))));
+                Assert.Contains(Ui.Messages(mainForm, ListPage, "documentList").Last(), row => (int)row["Id"] == secondPart.Id);
+            }
+        }
+
+        [Fact]
+        public void Rename_StoresTheNewName_AndUpdatesItsRow()
+        {
+            var document = TestFiles.NewDocument(DocumentType.Consent, "이름 전");
+
+            using (var mainForm = Ui.OpenMainForm())
+            {
+                Ui.Bridge<ListBridge>(mainForm, ListPage).ChangeDocumentName(document.Id, "이름 후");
+
+                Assert.Equal("이름 후", _workflow.GetPenChartDocument(document.Id).PdfName);
+                Assert.Equal("이름 후", (string)Ui.Messages(mainForm, ListPage, "changeDocument").Last()["Name"]);
+                Assert.Equal(Constants.Messages.SaveCompleted, Ui.AlertText);
+            }
+        }
+
+        [Fact]
+        public void Delete_OnlyWhenConfirmed_RemovesTheDocumentFromTheListAndTheEditor()
+        {
+            var document = TestFiles.NewDocument(DocumentType.Chart, "삭제");
+
+            using (var mainForm = Ui.OpenMainForm())
+            {
+                var bridge = Ui.Bridge<ListBridge>(mainForm, ListPage);
+                bridge.SetDocument(document.Id);
+
+                Ui.AnswerNextDialog(DialogResult.No);
+                bridge.DeleteDocument(document.Id);
+                Assert.NotNull(_workflow.GetPenChartDocument(document.Id));
+
+                Ui.AnswerNextDialog(DialogResult.Yes);
+                bridge.DeleteDocument(document.Id);
+
+                Assert.Null(_workflow.GetPenChartDocument(document.Id));
+                Assert.Equal(document.Id, (int)Ui.Messages(mainForm, ListPage, "removeDocument").Single());
+                Assert.DoesNotContain(Ui.Messages(mainForm, ListPage, "documentList").Last(), row => (int)row["Id"] == document.Id);
+                Assert.Equal("about:blank", Ui.Page(mainForm, EditorPage).Source);
+            }
+        }
+    }
+}
