@@ -147,12 +147,14 @@ namespace MPenChartEditor.Tests
             {
                 Ui.Bridge<ListBridge>(mainForm, ListPage).SetDocument(document.Id);
                 var bridge = Ui.Bridge<PenChartBridge>(mainForm, EditorPage);
+                var loading = mainForm.Controls.Find("lblLoading", true).Single();
 
                 bridge.startSavePdf();
                 bridge.savingPdf("data:application/pdf;base64," + base64.Substring(0, 400));
                 bridge.savingPdf(base64.Substring(400));
                 bridge.endSavePdf();
-                Ui.WaitUntil(() => Ui.AlertText == Constants.Messages.SaveCompleted && FormAlert.Instance.Visible);
+                Ui.WaitUntil(() => !loading.Visible);
+                Assert.Equal(Constants.Messages.SaveCompleted, Ui.AlertText);
 
                 var saved = _workflow.GetPenChartDocument(document.Id);
                 Assert.Equal(1, saved.Version);
@@ -165,10 +167,11 @@ namespace MPenChartEditor.Tests
                 bridge.startSavePdf();
                 bridge.savingPdf(base64);
                 bridge.endSavePdf();
-                Ui.WaitUntil(() => Ui.AlertText == Constants.Messages.DocumentChanged);
+                Ui.WaitUntil(() => !loading.Visible);
 
+                Assert.Equal(Constants.Messages.DocumentChanged, Ui.AlertText);
                 Assert.Equal((2, savedElsewhere.PdfLocation), (_workflow.GetPenChartDocument(document.Id).Version, _workflow.GetPenChartDocument(document.Id).PdfLocation));
-                Ui.WaitUntil(() => mainForm.GetSelectedDocument().PenChartDocument.Version == 2);
+                Assert.Equal(2, mainForm.GetSelectedDocument().PenChartDocument.Version);
             }
         }
 

@@ -30,15 +30,22 @@ namespace MPenChartEditor.Tests
             var log = Path.Combine(Path.GetDirectoryName(exe), "MPenChartEditor.log");
             var logLength = File.Exists(log) ? new FileInfo(log).Length : 0;
 
-            using (var program = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" {StandInFixture.UserId} {StandInFixture.PatientNumber}") { UseShellExecute = false }))
+            using (var program = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" {StandInFixture.UserId} {StandInFixture.PatientNumber}") { UseShellExecute = false, RedirectStandardError = true }))
             {
                 try
                 {
-                    Ui.WaitUntil(() => MainWindowCount() > windowsBefore, 90);
+                    Ui.WaitUntil(() => MainWindowCount() > windowsBefore || program.HasExited, 90);
+                    if (program.HasExited)
+                    {
+                        Assert.Fail(program.StandardError.ReadToEnd());
+                    }
                 }
                 finally
                 {
-                    program.Kill();
+                    if (!program.HasExited)
+                    {
+                        program.Kill();
+                    }
                 }
             }
 

@@ -134,6 +134,8 @@ namespace MPenChartEditor.View.Forms
             }
 
             _penChartWorkflow.SetModifyingMode(documentId, true);
+            document.Modifying = true;
+            document.ModifyingUserID = Meta.LoginUserId;
             _selectedDocument = document;
 
             ShowWebView(FilterType.ShowAll);
