@@ -102,7 +102,7 @@ namespace MPenChartEditor.Tests
                 Assert.Equal(DocumentType.Chart, sample.Type);
                 var before = _workflow.GetPenChartDocuments(StandInFixture.PatientNumber).Count();
 
-                Ui.AnswerNextDialog(DialogResult.OK);
+                Ui.AnswerDialogs(Ui.Answer(DialogResult.OK));
                 create.PerformClick();
                 Assert.Equal(before, _workflow.GetPenChartDocuments(StandInFixture.PatientNumber).Count());
 
@@ -225,11 +225,11 @@ namespace MPenChartEditor.Tests
                 var bridge = Ui.Bridge<ListBridge>(mainForm, ListPage);
                 bridge.SetDocument(document.Id);
 
-                Ui.AnswerNextDialog(DialogResult.No);
+                Ui.AnswerDialogs(Ui.Answer(DialogResult.No));
                 bridge.DeleteDocument(document.Id);
                 Assert.NotNull(_workflow.GetPenChartDocument(document.Id));
 
-                Ui.AnswerNextDialog(DialogResult.Yes);
+                Ui.AnswerDialogs(Ui.Answer(DialogResult.Yes));
                 bridge.DeleteDocument(document.Id);
 
                 Assert.Null(_workflow.GetPenChartDocument(document.Id));

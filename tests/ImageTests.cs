@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Forms;
 using MPenChartEditor.Business.Bridge;
 using MPenChartEditor.Business.Service;
-using MPenChartEditor.Business.Workflow;
 using MPenChartEditor.Common;
 using MPenChartEditor.Database.DAO;
 using MPenChartEditor.Util;
@@ -19,14 +18,18 @@ namespace MPenChartEditor.Tests
         private const string ListPage = "webViewList";
 
         [Fact]
-        public void Images_AreSavedListedShownAndDeleted()
+        public void Images_ArePickedSavedListedShownAndDeleted()
         {
-            var workflow = new PenChartWorkflow();
+            var tooLarge = Path.Combine(TestFiles.PicturesPath, $"large_{Guid.NewGuid():N}.png");
+            File.WriteAllBytes(tooLarge, new byte[10 * 1024 * 1024]);
 
             using (var mainForm = Ui.OpenMainForm())
             {
-                Assert.True(workflow.SavePenChartImage(0, TestFiles.Png(800, 600, Color.Red)));
-                mainForm.RefreshImageList();
+                var bridge = Ui.Bridge<ListBridge>(mainForm, ListPage);
+                Ui.AnswerDialogs(Ui.PickFiles(TestFiles.Png(800, 600, Color.Red), tooLarge));
+                bridge.NewDocument("btn-type-image");
+                Ui.WaitUntil(() => Ui.Messages(mainForm, ListPage, "imageList").Any());
+                Assert.Equal(string.Format(Constants.Messages.SaveImageCompleted, 1) + Environment.NewLine + string.Format(Constants.Messages.Over10MBImage, Path.GetFileName(tooLarge)), Ui.AlertText);
 
                 var image = Ui.Messages(mainForm, ListPage, "imageList").Last().OrderBy(i => (int)i["Id"]).Last();
                 var imagePath = (string)image["ImageUBRSPath"];
@@ -36,7 +39,6 @@ namespace MPenChartEditor.Tests
                     Assert.Equal(Constants.Numbers.ThumbMaxSize, Math.Max(thumbnail.Width, thumbnail.Height));
                 }
 
-                var bridge = Ui.Bridge<ListBridge>(mainForm, ListPage);
                 File.Delete(TestFiles.LocalPath(thumbnailPath));
                 bridge.downloadImage("img-1", thumbnailPath);
                 Ui.WaitUntil(() => Ui.Messages(mainForm, ListPage, "setImage").Any(m => (string)m["Id"] == "img-1"));
@@ -49,7 +51,7 @@ namespace MPenChartEditor.Tests
                 var shown = Ui.Messages(mainForm, "webViewImage", "setImage").Single();
                 Assert.Equal(("..\\..\\Files\\tmp\\" + imagePath, "rgba(255, 0, 0, 0.7)"), ((string)shown["src"], (string)shown["color"]));
 
-                Ui.AnswerNextDialog(DialogResult.Yes);
+                Ui.AnswerDialogs(Ui.Answer(DialogResult.Yes));
                 Assert.True(bridge.DeleteImage((int)image["Id"]));
                 Assert.Null(new PenChartImageDao().Get((int)image["Id"]));
                 foreach (var path in new[] { imagePath, thumbnailPath })
@@ -57,6 +59,23 @@ namespace MPenChartEditor.Tests
                     Assert.False(File.Exists(TestFiles.LocalPath(path)));
                     Assert.False(File.Exists(TestFiles.StorePath(path)));
                 }
+            }
+        }
+
+        [Fact]
+        public void PickingMoreThanTenImages_SavesNone()
+        {
+            var images = Enumerable.Range(0, 11).Select(i => TestFiles.Png(10, 10, Color.Blue)).ToArray();
+
+            using (var mainForm = Ui.OpenMainForm())
+            {
+                var before = new PenChartImageDao().GetPenChartImages(StandInFixture.PatientNumber).Count();
+                Ui.AnswerDialogs(Ui.PickFiles(images), Ui.Answer(DialogResult.OK));
+
+                mainForm.SaveImage();
+
+                Assert.Equal(before, new PenChartImageDao().GetPenChartImages(StandInFixture.PatientNumber).Count());
+                Assert.Empty(Ui.Messages(mainForm, ListPage, "imageList"));
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -90,6 +91,24 @@ namespace MPenChartEditor.Tests
                 Assert.Equal(picture, Convert.FromBase64String((string)chunk["chunk"]));
                 var defaultPicture = File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "View", "Images", "default_sticker_1.png"));
                 Assert.Equal(defaultPicture, Convert.FromBase64String((string)Ui.Messages(mainForm, EditorPage, "defaultSticker").Single()["chunk"]));
+            }
+        }
+
+        [Fact]
+        public void OpenFileDialog_GivesThePickedPictureScaledToTheLimit_AsJpegBase64()
+        {
+            var picture = TestFiles.Png(600, 300, Color.Blue);
+
+            using (var mainForm = Ui.OpenMainForm())
+            {
+                Ui.AnswerDialogs(Ui.PickFiles(picture));
+                var base64 = Ui.Bridge<PenChartBridge>(mainForm, EditorPage).openFileDialog();
+
+                using (var image = Image.FromStream(new MemoryStream(Convert.FromBase64String(base64))))
+                {
+                    Assert.Equal(ImageFormat.Jpeg, image.RawFormat);
+                    Assert.Equal((Constants.Numbers.MaxImageWidthOrHeight, Constants.Numbers.MaxImageWidthOrHeight / 2), (image.Width, image.Height));
+                }
             }
         }
 

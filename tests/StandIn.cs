@@ -110,23 +110,47 @@ namespace MPenChartEditor.Tests
         }
 
         /// <summary>
-        /// Answers the next message box the UI thread shows.
+        /// Answers the next modal dialogs the UI thread shows, one answer each, in turn.
         /// </summary>
-        public static void AnswerNextDialog(DialogResult answer)
+        public static void AnswerDialogs(params Action<Form>[] answers)
         {
+            var pending = new Queue<Action<Form>>(answers);
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            Form answered = null;
 
             timer.Tick += (sender, e) =>
             {
-                var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f != answered);
 
                 if (dialog != null)
                 {
-                    timer.Dispose();
-                    dialog.DialogResult = answer;
+                    answered = dialog;
+                    pending.Dequeue()(dialog);
+
+                    if (pending.Count == 0)
+                    {
+                        timer.Dispose();
+                    }
                 }
             };
             timer.Start();
+        }
+
+        public static Action<Form> Answer(DialogResult result)
+        {
+            return dialog => dialog.DialogResult = result;
+        }
+
+        /// <summary>
+        /// Types the files into Mono's file dialog and opens them.
+        /// </summary>
+        public static Action<Form> PickFiles(params string[] filePaths)
+        {
+            return dialog =>
+            {
+                dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = filePaths.Length == 1 ? filePaths[0] : string.Join(" ", filePaths.Select(p => $"\"{p}\""));
+                dialog.Controls.OfType<Button>().Single(b => b.Text == "Open").PerformClick();
+            };
         }
     }
 
@@ -180,9 +204,15 @@ namespace MPenChartEditor.Tests
             return Encoding.ASCII.GetBytes(pdf.ToString());
         }
 
+        /// <summary>
+        /// A folder of the tests' own pictures: Mono's file dialog hangs over a folder that holds a
+        /// named pipe, as the temp folder may.
+        /// </summary>
+        public static string PicturesPath { get; } = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "mpenchart-tests")).FullName;
+
         public static string Png(int width, int height, Color color)
         {
-            var path = Path.Combine(Path.GetTempPath(), $"test_{Guid.NewGuid():N}.png");
+            var path = Path.Combine(PicturesPath, $"test_{Guid.NewGuid():N}.png");
 
             using (var bitmap = new Bitmap(width, height))
             using (var graphics = Graphics.FromImage(bitmap))
