@@ -29,6 +29,19 @@ namespace MPenChartEditor.Tests
             return JsonConvert.DeserializeObject<List<DocumentList>>(json);
         }
 
+        /// <summary>
+        /// Saves the open document as the editor page does, and waits for the save to end.
+        /// </summary>
+        private static void Save(MainForm mainForm, string base64)
+        {
+            var bridge = Ui.Bridge<PenChartBridge>(mainForm, EditorPage);
+
+            bridge.startSavePdf();
+            bridge.savingPdf(base64);
+            bridge.endSavePdf();
+            Ui.WaitUntil(() => !mainForm.Controls.Find("lblLoading", true).Single().Visible);
+        }
+
         [Fact]
         public void DocumentList_PostsThePatientsDocuments_ThatSortAndFilteringFiltersAndSorts()
         {
@@ -163,15 +176,17 @@ namespace MPenChartEditor.Tests
                 Assert.True(File.Exists(TestFiles.StorePath(CryptUtil.DecryptString(saved.Thumbnail))));
                 Assert.Equal(1, (int)Ui.Messages(mainForm, ListPage, "changeDocument").Last()["Version"]);
 
-                var savedElsewhere = new PenChartWorkflow().SaveDocumentFile(saved, new List<string> { base64 });
-                bridge.startSavePdf();
-                bridge.savingPdf(base64);
-                bridge.endSavePdf();
-                Ui.WaitUntil(() => !loading.Visible);
+                Save(mainForm, base64);
+
+                var savedTwice = _workflow.GetPenChartDocument(document.Id);
+                Assert.Equal(new[] { (0, StandInFixture.UserId), (1, StandInFixture.UserId) }, savedTwice.OrderedFileHistory.Select(h => (h.Version, h.UserId)));
+
+                var savedElsewhere = new PenChartWorkflow().SaveDocumentFile(savedTwice, new List<string> { base64 });
+                Save(mainForm, base64);
 
                 Assert.Equal(Constants.Messages.DocumentChanged, Ui.AlertText);
-                Assert.Equal((2, savedElsewhere.PdfLocation), (_workflow.GetPenChartDocument(document.Id).Version, _workflow.GetPenChartDocument(document.Id).PdfLocation));
-                Assert.Equal(2, mainForm.GetSelectedDocument().PenChartDocument.Version);
+                Assert.Equal((3, savedElsewhere.PdfLocation), (_workflow.GetPenChartDocument(document.Id).Version, _workflow.GetPenChartDocument(document.Id).PdfLocation));
+                Assert.Equal(3, mainForm.GetSelectedDocument().PenChartDocument.Version);
             }
         }
 
@@ -197,21 +212,30 @@ namespace MPenChartEditor.Tests
                 Assert.Equal(second, File.ReadAllBytes(TestFiles.StorePath(CryptUtil.DecryptString(secondPart.PdfLocation))));
                 Assert.True(File.Exists(TestFiles.StorePath(CryptUtil.DecryptString(secondPart.Thumbnail))));
                 Assert.Contains(Ui.Messages(mainForm, ListPage, "documentList").Last(), row => (int)row["Id"] == secondPart.Id);
+
+                Save(mainForm, Convert.ToBase64String(first));
+                Assert.Equal(name + "-1", _workflow.GetPenChartDocument(document.Id).PdfName);
             }
         }
 
         [Fact]
-        public void Rename_StoresTheNewName_AndUpdatesItsRow()
+        public void Rename_StoresTheNewName_AndUpdatesItsRow_AndTheNextSaveKeepsIt()
         {
             var document = TestFiles.NewDocument(DocumentType.Consent, "이름 전");
 
             using (var mainForm = Ui.OpenMainForm())
             {
-                Ui.Bridge<ListBridge>(mainForm, ListPage).ChangeDocumentName(document.Id, "이름 후");
+                var bridge = Ui.Bridge<ListBridge>(mainForm, ListPage);
+                bridge.SetDocument(document.Id);
+                bridge.ChangeDocumentName(document.Id, "이름 후");
 
                 Assert.Equal("이름 후", _workflow.GetPenChartDocument(document.Id).PdfName);
                 Assert.Equal("이름 후", (string)Ui.Messages(mainForm, ListPage, "changeDocument").Last()["Name"]);
                 Assert.Equal(Constants.Messages.SaveCompleted, Ui.AlertText);
+
+                Save(mainForm, Convert.ToBase64String(TestFiles.Pdf(Color.Red)));
+                var saved = _workflow.GetPenChartDocument(document.Id);
+                Assert.Equal((1, "이름 후"), (saved.Version, saved.PdfName));
             }
         }
 

@@ -66,7 +66,7 @@ namespace MPenChartEditor.Tests
         }
 
         [Fact]
-        public void SchemaTool_OnAFreshDatabase_MakesTheTablesAndRecordsEachFile_ThenRunsNoneAgain()
+        public void SchemaTool_OnAFreshDatabase_MakesTheTablesAndRecordsEachFile_ThenRunsNoneAgain_AndAddsNoStickerTwice()
         {
             Assert.Equal(ToolExecutionResultTypes.Success, _fixture.FirstToolResult);
             Assert.Equal(
@@ -82,6 +82,18 @@ namespace MPenChartEditor.Tests
             Assert.Equal(ToolExecutionResultTypes.Success, new ModuleSettingWorkflow().ExecuteTool());
 
             Assert.Equal(2, QueryFactory.Get<int>("SELECT COUNT(*) FROM ModuleSetting").Single());
+            Assert.Equal(defaultStickers, new PenChartStickerDao().GetAllDefault().Count());
+
+            // Where SYSTABLE has no ModuleSetting, nothing is recorded and every file runs again.
+            QueryFactory.Execute("ALTER TABLE ModuleSetting RENAME TO ModuleSettingAway");
+            try
+            {
+                Assert.Equal(ToolExecutionResultTypes.Success, new ModuleSettingWorkflow().ExecuteTool());
+            }
+            finally
+            {
+                QueryFactory.Execute("ALTER TABLE ModuleSettingAway RENAME TO ModuleSetting");
+            }
             Assert.Equal(defaultStickers, new PenChartStickerDao().GetAllDefault().Count());
         }
     }

@@ -260,6 +260,7 @@ namespace MPenChartEditor.Business.Bridge
                 await Task.Run(() => //Async 처리 멈춤 방지 (화면 처리)
                 {
                     _penChartWorkflow.DivideDocumentFile(documentResult.PenChartDocument, base64OldDocument, base64NewDocument);
+                    _mainForm.ChangeListDocument(_penChartWorkflow.GetPenChartDocument(documentResult.PenChartDocument.Id));
 
                     _mainForm.RefreshDocumentList(); //목록 다시 조회
                 });

@@ -1,2 +1,2 @@
-INSERT INTO PenChartDefaultSticker (ImagePath, ThumbnailPath) VALUES ('View/Images/default_sticker_1.png', 'View/Images/default_sticker_1.png');
-INSERT INTO PenChartDefaultSticker (ImagePath, ThumbnailPath) VALUES ('View/Images/default_sticker_2.png', 'View/Images/default_sticker_2.png');
+INSERT INTO PenChartDefaultSticker (ImagePath, ThumbnailPath) SELECT 'View/Images/default_sticker_1.png', 'View/Images/default_sticker_1.png' WHERE NOT EXISTS (SELECT 1 FROM PenChartDefaultSticker WHERE ImagePath = 'View/Images/default_sticker_1.png');
+INSERT INTO PenChartDefaultSticker (ImagePath, ThumbnailPath) SELECT 'View/Images/default_sticker_2.png', 'View/Images/default_sticker_2.png' WHERE NOT EXISTS (SELECT 1 FROM PenChartDefaultSticker WHERE ImagePath = 'View/Images/default_sticker_2.png');

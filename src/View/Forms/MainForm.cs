@@ -165,6 +165,8 @@ namespace MPenChartEditor.View.Forms
                     document = _penChartWorkflow.GetPenChartDocument(document.Id) ?? document;
                 }
 
+                document.Modifying = true;
+                document.ModifyingUserID = Meta.LoginUserId;
                 _selectedDocument = document;
 
                 if (isReload)
@@ -255,8 +257,16 @@ namespace MPenChartEditor.View.Forms
             }
         }
 
+        /// <summary>
+        /// Posts the document's new state to the list page; the selected document takes its name.
+        /// </summary>
         public void ChangeListDocument(PenChartDocument document)
         {
+            if (_selectedDocument?.Id == document.Id)
+            {
+                _selectedDocument.PdfName = document.PdfName;
+            }
+
             PostMessage(_webViewList, "changeDocument", ToDocumentList(document));
         }
 
