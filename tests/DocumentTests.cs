@@ -9,6 +9,7 @@ using MPenChartEditor.Business;
 using MPenChartEditor.Business.Bridge;
 using MPenChartEditor.Business.Workflow;
 using MPenChartEditor.Common;
+using MPenChartEditor.Database.Factory;
 using MPenChartEditor.Util;
 using MPenChartEditor.View.Forms;
 using Newtonsoft.Json;
@@ -187,7 +188,30 @@ namespace MPenChartEditor.Tests
                 Assert.Equal(Constants.Messages.DocumentChanged, Ui.AlertText);
                 Assert.Equal((3, savedElsewhere.PdfLocation), (_workflow.GetPenChartDocument(document.Id).Version, _workflow.GetPenChartDocument(document.Id).PdfLocation));
                 Assert.Equal(3, mainForm.GetSelectedDocument().PenChartDocument.Version);
+
+                // A database error during the save hides the loading indicator and says it failed.
+                QueryFactory.Execute("ALTER TABLE PenChartDocument RENAME TO PenChartDocumentAway");
+                try
+                {
+                    Save(mainForm, base64);
+                }
+                finally
+                {
+                    QueryFactory.Execute("ALTER TABLE PenChartDocumentAway RENAME TO PenChartDocument");
+                }
+                Assert.Equal(Constants.Messages.SaveFail, Ui.AlertText);
             }
+        }
+
+        [Fact]
+        public void Base64StringList_OfAFileOfWholeChunks_KeepsEveryByte()
+        {
+            var path = Path.Combine(TestFiles.PicturesPath, "chunks.bin");
+            var bytes = new byte[20000000];
+            new Random(1).NextBytes(bytes);
+            File.WriteAllBytes(path, bytes);
+
+            Assert.Equal(bytes, FileUtil.GetBase64StringList(path).SelectMany(Convert.FromBase64String));
         }
 
         [Fact]
@@ -215,6 +239,19 @@ namespace MPenChartEditor.Tests
 
                 Save(mainForm, Convert.ToBase64String(first));
                 Assert.Equal(name + "-1", _workflow.GetPenChartDocument(document.Id).PdfName);
+
+                // A database error during the split hides the loading indicator and says it failed.
+                QueryFactory.Execute("ALTER TABLE PenChartDocument RENAME TO PenChartDocumentAway");
+                try
+                {
+                    Ui.Bridge<PenChartBridge>(mainForm, EditorPage).subDividing(Convert.ToBase64String(first), Convert.ToBase64String(second));
+                    Ui.WaitUntil(() => Ui.AlertText == Constants.Messages.DivideFail);
+                }
+                finally
+                {
+                    QueryFactory.Execute("ALTER TABLE PenChartDocumentAway RENAME TO PenChartDocument");
+                }
+                Assert.False(mainForm.Controls.Find("lblLoading", true).Single().Visible);
             }
         }
 

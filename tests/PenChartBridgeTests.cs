@@ -6,6 +6,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using MPenChartEditor.Business.Bridge;
 using MPenChartEditor.Common;
+using MPenChartEditor.Database.DAO;
+using MPenChartEditor.Database.Factory;
 using MPenChartEditor.Util;
 using MPenChartEditor.View.Forms;
 using Newtonsoft.Json.Linq;
@@ -41,6 +43,7 @@ namespace MPenChartEditor.Tests
                 var categoryId = (string)category["Id"];
                 Assert.Equal(StandInFixture.UserId, (string)category["CreatedUserID"]);
                 Assert.Contains(JArray.Parse(bridge.getCategories()), c => (string)c["Id"] == categoryId);
+                Assert.Empty(new PenChartStickerCategoryDao().GetAll(new QueryOptions { Filter = new { Id = -1 } }));
                 Assert.Equal("새 이름", (string)JObject.Parse(bridge.updateCategory($"{{\"Id\":{categoryId},\"Name\":\"새 이름\"}}"))["Name"]);
 
                 var stickerId = bridge.postSticker($"{{\"CategoryId\":\"{categoryId}\",\"ImagePath\":\"Sticker/a.png\",\"ThumbnailPath\":\"Sticker/thumb_a.png\"}}");

@@ -51,6 +51,7 @@ namespace MPenChartEditor.Common
             public static readonly string DocumentChanged = "새로운 버전이 확인되어\r\n기존파일을 삭제하고\r\n새로운 버전을 다운로드합니다.";
             public static readonly string DeleteCompleted = "삭제되었습니다.";
             public static readonly string DivideCompleted = "분철이 완료되었습니다.";
+            public static readonly string DivideFail = "분철에 실패하였습니다.";
             public static readonly string CantOpenSubKeyInRegistry = "레지스트리 정보에 접근할 수 없습니다.";
             public static readonly string LoadingSampleDoc = "문서를 불러오는 중입니다.\n\n잠시만 기다려주세요.";
             public static readonly string NoSelectedSampleDoc = "생성할 문서를 선택해 주세요.";

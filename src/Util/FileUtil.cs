@@ -35,6 +35,10 @@ namespace MPenChartEditor.Util
             {
                 fileCount += 1;
             }
+            else
+            {
+                lastFileSize = 10000000;
+            }
 
             var result = new List<string>();
             var bytePosition = 0;

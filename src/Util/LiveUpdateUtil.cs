@@ -19,23 +19,24 @@ namespace MPenChartEditor.Util
 
             LogService.Instance.Info($"[CheckExistUpdater] regPath: {regPath}");
 
-            var regKey = Registry.LocalMachine.OpenSubKey(regPath, true);
-
-            if (regKey == null)
+            using (var regKey = Registry.LocalMachine.OpenSubKey(regPath, true))
             {
-                return;
+                if (regKey == null)
+                {
+                    return;
+                }
+
+                var updaterAnotherPathName1 = Path.Combine(Convert.ToString(regKey.GetValue(Constants.LiveUpdate.Names.InstallPath)), $"{Constants.LiveUpdate.AssemblyNames.Updater}_.exe");
+                var currentPathName1 = Path.Combine(Convert.ToString(regKey.GetValue(Constants.LiveUpdate.Names.InstallPath)), $"{Constants.LiveUpdate.AssemblyNames.Updater}.exe");
+
+                if (!File.Exists(updaterAnotherPathName1))
+                {
+                    return;
+                }
+
+                File.Copy(updaterAnotherPathName1, currentPathName1, true);
+                File.Delete(updaterAnotherPathName1);
             }
-
-            var updaterAnotherPathName1 = Path.Combine(Convert.ToString(regKey.GetValue(Constants.LiveUpdate.Names.InstallPath)), $"{Constants.LiveUpdate.AssemblyNames.Updater}_.exe");
-            var currentPathName1 = Path.Combine(Convert.ToString(regKey.GetValue(Constants.LiveUpdate.Names.InstallPath)), $"{Constants.LiveUpdate.AssemblyNames.Updater}.exe");
-
-            if (!File.Exists(updaterAnotherPathName1))
-            {
-                return;
-            }
-
-            File.Copy(updaterAnotherPathName1, currentPathName1, true);
-            File.Delete(updaterAnotherPathName1);
         }
         #endregion
 
@@ -111,19 +112,21 @@ namespace MPenChartEditor.Util
         public static void WriteUsageInformation(UsageInformationTypes usageInformation, string value = "")
         {
             var regPath = Environment.Is64BitOperatingSystem ? Constants.LiveUpdate.Registry.LiveServiceX64 : Constants.LiveUpdate.Registry.LiveServiceX32;
-            var regKey = Registry.LocalMachine.CreateSubKey(regPath)?.CreateSubKey($"{Constants.LiveUpdate.Names.Custom}\\{Constants.LiveUpdate.AssemblyNames.ProgramName}");
-
-            if (regKey == null)
+            using (var parentKey = Registry.LocalMachine.CreateSubKey(regPath))
+            using (var regKey = parentKey?.CreateSubKey($"{Constants.LiveUpdate.Names.Custom}\\{Constants.LiveUpdate.AssemblyNames.ProgramName}"))
             {
-                LogService.Instance.Error(Constants.Messages.CantOpenSubKeyInRegistry);
+                if (regKey == null)
+                {
+                    LogService.Instance.Error(Constants.Messages.CantOpenSubKeyInRegistry);
 
-                return;
+                    return;
+                }
+
+                regKey.SetValue(Constants.LiveUpdate.Names.Version, GetEntryAssemblyVersion());
+                regKey.SetValue(Constants.LiveUpdate.Names.BuildDateTime, GetBuildDateTime().ToString("yyyy-MM-dd(ddd) HH:mm:ss"));
+                regKey.SetValue(Constants.LiveUpdate.Names.Configuration, GetEntryAssemblyConfiguration());
+                regKey.SetValue(EnumUtil<UsageInformationTypes>.GetEnumDescription(usageInformation), string.IsNullOrWhiteSpace(value) ? DateTime.Now.ToString("yyyy-MM-dd(ddd) HH:mm:ss") : value);
             }
-
-            regKey.SetValue(Constants.LiveUpdate.Names.Version, GetEntryAssemblyVersion());
-            regKey.SetValue(Constants.LiveUpdate.Names.BuildDateTime, GetBuildDateTime().ToString("yyyy-MM-dd(ddd) HH:mm:ss"));
-            regKey.SetValue(Constants.LiveUpdate.Names.Configuration, GetEntryAssemblyConfiguration());
-            regKey.SetValue(EnumUtil<UsageInformationTypes>.GetEnumDescription(usageInformation), string.IsNullOrWhiteSpace(value) ? DateTime.Now.ToString("yyyy-MM-dd(ddd) HH:mm:ss") : value);
         }
     }
 }

@@ -68,8 +68,8 @@ namespace MPenChartEditor.Business.Bridge
         {
             _mainForm.SetPicViewerLoadingVisible(true);
             // Discards pieces left over from an earlier save, so they are not joined into this
-            // one.
-            ModifiedDocumentBase64List.Clear();
+            // one; a save still running keeps its own list.
+            ModifiedDocumentBase64List = new List<string>();
         }
 
         /// <summary>
@@ -92,6 +92,7 @@ namespace MPenChartEditor.Business.Bridge
         {
             // Returns to the page at once and does the save on a worker thread. The result reaches
             // the user only through the alert and the document reload.
+            var modifiedDocumentBase64List = ModifiedDocumentBase64List;
             Task.Run(() =>
             {
                 try
@@ -107,9 +108,9 @@ namespace MPenChartEditor.Business.Bridge
                     }
                     else
                     {
-                        var saveResult = _penChartWorkflow.SaveDocumentFile(selectedDocument.PenChartDocument, ModifiedDocumentBase64List);
+                        var saveResult = _penChartWorkflow.SaveDocumentFile(selectedDocument.PenChartDocument, modifiedDocumentBase64List);
 
-                        ModifiedDocumentBase64List.Clear();
+                        modifiedDocumentBase64List.Clear();
 
                         // Success is judged only by a higher version. For example, 3 -> 4 counts
                         // as saved, while 3 -> 3 counts as failed.
@@ -134,6 +135,8 @@ namespace MPenChartEditor.Business.Bridge
                 catch (Exception e)
                 {
                     LogService.Instance.Error(e);
+                    _mainForm.SetPicViewerLoadingVisible(false);
+                    _mainForm.InvokeShowAlert(Constants.Messages.SaveFail, AlertType.Error);
                 }
             });
 
@@ -273,6 +276,8 @@ namespace MPenChartEditor.Business.Bridge
             catch (Exception e)
             {
                 LogService.Instance.Error(e);
+                _mainForm.SetPicViewerLoadingVisible(false);
+                _mainForm.InvokeShowAlert(Constants.Messages.DivideFail, AlertType.Error);
             }
 
         }
@@ -307,6 +312,7 @@ namespace MPenChartEditor.Business.Bridge
                 var height = isVertical ? Constants.Numbers.MaxImageWidthOrHeight : Convert.ToInt32(sourceImage.Height * scale);
                 var width = isVertical ? Convert.ToInt32(sourceImage.Width * scale) : Constants.Numbers.MaxImageWidthOrHeight;
 
+                using (sourceImage)
                 using (var thumbImg = new Bitmap(width, height))
                 using (var g = Graphics.FromImage(thumbImg))
                 using (var _s = new MemoryStream())
@@ -481,6 +487,7 @@ namespace MPenChartEditor.Business.Bridge
                            }
                        );
                     }
+                    image.Dispose();
                 }
                 catch (Exception e)
                 {

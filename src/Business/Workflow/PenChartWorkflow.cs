@@ -217,15 +217,13 @@ namespace MPenChartEditor.Business.Workflow
                     ModifiedItemName = document.FileInfo?.LastModifiedItemName,
                 };
 
-                document.OrderedFileHistory.Add(updatingDocHistory);
+                updatingDoc.OrderedFileHistory = new List<FileHistory>(document.OrderedFileHistory) { updatingDocHistory };
 
                 // Keeps at most 10 history entries by dropping the oldest, which is at index 0.
-                if (document.OrderedFileHistory.Count > 10)
+                if (updatingDoc.OrderedFileHistory.Count > 10)
                 {
-                    document.OrderedFileHistory.RemoveAt(0);
+                    updatingDoc.OrderedFileHistory.RemoveAt(0);
                 }
-
-                updatingDoc.OrderedFileHistory = document.OrderedFileHistory;
 
                 SaveDocument(updatingDoc);
 
@@ -245,11 +243,11 @@ namespace MPenChartEditor.Business.Workflow
                 }
 
                 // Version history로 쌓고, 이전 version의 파일은 모두 지움.
-                if (document.OrderedFileHistory.Count >= 2)
+                if (updatingDoc.OrderedFileHistory.Count >= 2)
                 {
                     try
                     {
-                        var history = document.OrderedFileHistory[document.OrderedFileHistory.Count - 2];
+                        var history = updatingDoc.OrderedFileHistory[updatingDoc.OrderedFileHistory.Count - 2];
                         var filePath = Path.Combine(Uris.FilesTmpPath, history.DocumentFile);
                         var thumbnailPath = Path.Combine(Uris.FilesTmpPath, history.ThumbnailFile);
 
@@ -308,7 +306,7 @@ namespace MPenChartEditor.Business.Workflow
                 _penChartService.UpdateDocumentName(document.Id, $"{document.PdfName}-1");
 
                 // 두번째 페니차트 파일 저장
-                var secondPdfFileUBRSPath = $"0_{TypeValue.DocumentTypeName[DocumentType.Chart]}_0_{DateTime.Now:yyMMddHHmmssfff}";
+                var secondPdfFileUBRSPath = GetUBRSFilePathName(document, $"0_{TypeValue.DocumentTypeName[document.Type]}_0_{DateTime.Now:yyMMddHHmmssfff}");
 
                 if (!FileUtil.WriteBase64ToPdfAndPutUBRS(secondPdfFileBase64Str, secondPdfFileUBRSPath))
                 {

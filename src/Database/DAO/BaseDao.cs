@@ -109,7 +109,7 @@ namespace MPenChartEditor.Database.DAO
         {
             if (options is null) throw new ArgumentNullException(nameof(options));
 
-            var filterProps = GetProps(options.Filter, true); // anonymous object or null
+            var filterProps = GetProps(options.Filter); // anonymous object or null
             var sqlBuilder = new StringBuilder($"SELECT * FROM {TableName}");
 
             if (filterProps.Any())
