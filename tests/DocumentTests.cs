@@ -9,7 +9,6 @@ using MPenChartEditor.Business;
 using MPenChartEditor.Business.Bridge;
 using MPenChartEditor.Business.Workflow;
 using MPenChartEditor.Common;
-using MPenChartEditor.Database.Factory;
 using MPenChartEditor.Util;
 using MPenChartEditor.View.Forms;
 using Newtonsoft.Json;
@@ -190,15 +189,7 @@ namespace MPenChartEditor.Tests
                 Assert.Equal(3, mainForm.GetSelectedDocument().PenChartDocument.Version);
 
                 // A database error during the save hides the loading indicator and says it failed.
-                QueryFactory.Execute("ALTER TABLE PenChartDocument RENAME TO PenChartDocumentAway");
-                try
-                {
-                    Save(mainForm, base64);
-                }
-                finally
-                {
-                    QueryFactory.Execute("ALTER TABLE PenChartDocumentAway RENAME TO PenChartDocument");
-                }
+                TestFiles.WithTableAway("PenChartDocument", () => Save(mainForm, base64));
                 Assert.Equal(Constants.Messages.SaveFail, Ui.AlertText);
             }
         }
@@ -241,16 +232,11 @@ namespace MPenChartEditor.Tests
                 Assert.Equal(name + "-1", _workflow.GetPenChartDocument(document.Id).PdfName);
 
                 // A database error during the split hides the loading indicator and says it failed.
-                QueryFactory.Execute("ALTER TABLE PenChartDocument RENAME TO PenChartDocumentAway");
-                try
+                TestFiles.WithTableAway("PenChartDocument", () =>
                 {
                     Ui.Bridge<PenChartBridge>(mainForm, EditorPage).subDividing(Convert.ToBase64String(first), Convert.ToBase64String(second));
                     Ui.WaitUntil(() => Ui.AlertText == Constants.Messages.DivideFail);
-                }
-                finally
-                {
-                    QueryFactory.Execute("ALTER TABLE PenChartDocumentAway RENAME TO PenChartDocument");
-                }
+                });
                 Assert.False(mainForm.Controls.Find("lblLoading", true).Single().Visible);
             }
         }

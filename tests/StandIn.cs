@@ -238,5 +238,21 @@ namespace MPenChartEditor.Tests
 
             return workflow.ModifyDocumentName(document.Id, name);
         }
+
+        /// <summary>
+        /// Runs the action while the table stands under another name, then puts the name back.
+        /// </summary>
+        public static void WithTableAway(string table, Action action)
+        {
+            QueryFactory.Execute($"ALTER TABLE {table} RENAME TO {table}Away");
+            try
+            {
+                action();
+            }
+            finally
+            {
+                QueryFactory.Execute($"ALTER TABLE {table}Away RENAME TO {table}");
+            }
+        }
     }
 }

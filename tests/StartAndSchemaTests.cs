@@ -85,15 +85,7 @@ namespace MPenChartEditor.Tests
             Assert.Equal(defaultStickers, new PenChartStickerDao().GetAllDefault().Count());
 
             // Where SYSTABLE has no ModuleSetting, nothing is recorded and every file runs again.
-            QueryFactory.Execute("ALTER TABLE ModuleSetting RENAME TO ModuleSettingAway");
-            try
-            {
-                Assert.Equal(ToolExecutionResultTypes.Success, new ModuleSettingWorkflow().ExecuteTool());
-            }
-            finally
-            {
-                QueryFactory.Execute("ALTER TABLE ModuleSettingAway RENAME TO ModuleSetting");
-            }
+            TestFiles.WithTableAway("ModuleSetting", () => Assert.Equal(ToolExecutionResultTypes.Success, new ModuleSettingWorkflow().ExecuteTool()));
             Assert.Equal(defaultStickers, new PenChartStickerDao().GetAllDefault().Count());
         }
     }
