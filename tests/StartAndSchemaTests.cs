@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Windows.Forms;
 using MPenChartEditor.Business.Workflow;
 using MPenChartEditor.Common;
 using MPenChartEditor.Database.DAO;
@@ -25,6 +26,9 @@ namespace MPenChartEditor.Tests
         [Fact]
         public void Start_RunsTheBookkeepingAndTheSchemaTool_ThenOpensTheMainWindow()
         {
+            // This run joins the X server before xwininfo and the program do: the server resets
+            // when its last client leaves, and a client that joins during the reset is refused.
+            Application.DoEvents();
             var windowsBefore = MainWindowCount();
             var exe = Path.Combine(StandInFixture.Root, "bin", "Debug", "net48", "MPenChartEditor.exe");
             var log = Path.Combine(Path.GetDirectoryName(exe), "MPenChartEditor.log");
