@@ -189,8 +189,9 @@ namespace MPenChartEditor.Tests
                 Assert.Equal(3, mainForm.GetSelectedDocument().PenChartDocument.Version);
 
                 // A database error during the save hides the loading indicator and says it failed.
+                // The worker hides the indicator before it shows the alert, so the test waits for both.
                 TestFiles.WithTableAway("PenChartDocument", () => Save(mainForm, base64));
-                Assert.Equal(Constants.Messages.SaveFail, Ui.AlertText);
+                Ui.WaitUntil(() => Ui.AlertText == Constants.Messages.SaveFail);
             }
         }
 
