@@ -123,11 +123,7 @@ namespace MPenChartEditor.Common
             public static readonly string UBRS = "UBRS";
             public static readonly string UBRSServiceCode = "MPenChart";
             public static readonly string ChartForm = "CHART_FORM";
-            /// <summary>
-            /// The field name reads "ConsentFrom", but the value is "CONSENT_FORM". Refer to the
-            /// field by its name as written.
-            /// </summary>
-            public static readonly string ConsentFrom = "CONSENT_FORM";
+            public static readonly string ConsentForm = "CONSENT_FORM";
             /// <summary>
             /// Prefixes joined to file names. Renaming them orphans files already saved under the
             /// old prefix.

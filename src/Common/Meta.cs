@@ -29,11 +29,11 @@ namespace MPenChartEditor.Common
 
         public static FOption GetFOption(string sect)
         {
-            var finale = Options?
+            var sectOptions = Options?
                 .Where(o => o.SetupSect.Equals(sect))?
                 .ToList();
-            if (finale?.Count <= 1)
-                return finale.FirstOrDefault() ?? new FOption();
+            if (sectOptions?.Count <= 1)
+                return sectOptions.FirstOrDefault() ?? new FOption();
 
             return Options?.SingleOrDefault(
                        o => o.SetupRoom == Constants.FOptionKeys.Finale &&

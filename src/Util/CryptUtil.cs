@@ -75,12 +75,12 @@ namespace MPenChartEditor.Util
                 var memoryStream = new MemoryStream(plainText);
                 var cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read);
                 var plainTextBytes = new byte[plainText.Length];
-                var length1 = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
+                var decryptedLength = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
 
                 memoryStream.Close();
                 cryptoStream.Close();
 
-                var returnString = Encoding.Unicode.GetString(plainTextBytes, 0, length1);
+                var returnString = Encoding.Unicode.GetString(plainTextBytes, 0, decryptedLength);
 
                 return returnString;
             }

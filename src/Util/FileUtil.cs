@@ -73,14 +73,14 @@ namespace MPenChartEditor.Util
         {
             try
             {
-                var docmentFileStr = $"{documentFilePathName}.pdf";
+                var documentFileStr = $"{documentFilePathName}.pdf";
                 var pdfFileStr = pdfFileBase64Str.Replace("data:application/pdf;base64,", "");
-                var docmentFileBytes = Convert.FromBase64String(pdfFileStr);
-                var tmpPathName = Path.Combine(Constants.Uris.FilesTmpPath, docmentFileStr);
+                var documentFileBytes = Convert.FromBase64String(pdfFileStr);
+                var tmpPathName = Path.Combine(Constants.Uris.FilesTmpPath, documentFileStr);
 
-                File.WriteAllBytes(tmpPathName, docmentFileBytes);
+                File.WriteAllBytes(tmpPathName, documentFileBytes);
 
-                var returnCode = UBRSUtil.PutFile(Constants.PenChart.UBRSServiceCode, docmentFileStr, "WriteBase64toPDFAndPutUBRS");
+                var returnCode = UBRSUtil.PutFile(Constants.PenChart.UBRSServiceCode, documentFileStr, "WriteBase64toPDFAndPutUBRS");
 
                 if (returnCode != Constants.Numbers.UBRSSuccessCode)
                 {
@@ -101,31 +101,31 @@ namespace MPenChartEditor.Util
         {
             try
             {
-                var docmentListBytes = new List<byte[]>();
-                var docmentFileStr = $"{documentFilePathName}.pdf";
+                var documentListBytes = new List<byte[]>();
+                var documentFileStr = $"{documentFilePathName}.pdf";
 
                 for (var i = 0; i < base64StrList.Count; i++)
                 {
                     var base64Str = i == 0 ? base64StrList[i].Replace("data:application/pdf;base64,", "") : base64StrList[i];
                     var base64Bytes = Convert.FromBase64String(base64Str);
 
-                    docmentListBytes.Add(base64Bytes);
+                    documentListBytes.Add(base64Bytes);
                 }
 
-                var docmentFileBytes = new byte[docmentListBytes.Sum(x => x.Length)];
+                var documentFileBytes = new byte[documentListBytes.Sum(x => x.Length)];
                 var index = 0;
 
-                foreach (var base64Byte in docmentListBytes)
+                foreach (var base64Byte in documentListBytes)
                 {
-                    Buffer.BlockCopy(base64Byte, 0, docmentFileBytes, index, base64Byte.Length);
+                    Buffer.BlockCopy(base64Byte, 0, documentFileBytes, index, base64Byte.Length);
                     index += base64Byte.Length;
                 }
 
-                var tmpPathName = Path.Combine(Constants.Uris.FilesTmpPath, docmentFileStr);
+                var tmpPathName = Path.Combine(Constants.Uris.FilesTmpPath, documentFileStr);
 
-                File.WriteAllBytes(tmpPathName, docmentFileBytes);
+                File.WriteAllBytes(tmpPathName, documentFileBytes);
 
-                var returnCode = UBRSUtil.PutFile(Constants.PenChart.UBRSServiceCode, docmentFileStr, "WriteBase64toPDFAndPutUBRS");
+                var returnCode = UBRSUtil.PutFile(Constants.PenChart.UBRSServiceCode, documentFileStr, "WriteBase64toPDFAndPutUBRS");
 
                 if (returnCode != Constants.Numbers.UBRSSuccessCode)
                 {
@@ -150,7 +150,7 @@ namespace MPenChartEditor.Util
             }
 
             var pdfFileStr = Path.Combine(Constants.Uris.FilesTmpPath, $"{ubrsFilePathName}.pdf");
-            var docmentFileStr = $"{ubrsFilePathName}.jpg";
+            var documentFileStr = $"{ubrsFilePathName}.jpg";
 
             try
             {
@@ -191,8 +191,8 @@ namespace MPenChartEditor.Util
                         {
                             g.DrawImage(imgSaved, 0, 0, newWidth, newHeight);
                             thumb.SetResolution(Constants.Numbers.ThumbDpi, Constants.Numbers.ThumbDpi);
-                            thumb.Save(Path.Combine(Constants.Uris.FilesTmpPath, docmentFileStr), ImageFormat.Jpeg);
-                            var returnCode = UBRSUtil.PutFile(Constants.PenChart.UBRSServiceCode, docmentFileStr, "PdfToImageAndPutUBRS");
+                            thumb.Save(Path.Combine(Constants.Uris.FilesTmpPath, documentFileStr), ImageFormat.Jpeg);
+                            var returnCode = UBRSUtil.PutFile(Constants.PenChart.UBRSServiceCode, documentFileStr, "PdfToImageAndPutUBRS");
 
                             if (returnCode != Constants.Numbers.UBRSSuccessCode)
                             {
@@ -214,12 +214,12 @@ namespace MPenChartEditor.Util
             {
                 LogService.Instance.Error(ex);
 
-                if (UBRSUtil.GetFile(Constants.PenChart.UBRSServiceCode, oldThumbUbrsPathName, Path.Combine(Constants.Uris.FilesTmpPath, docmentFileStr)) != Constants.Numbers.UBRSSuccessCode)
+                if (UBRSUtil.GetFile(Constants.PenChart.UBRSServiceCode, oldThumbUbrsPathName, Path.Combine(Constants.Uris.FilesTmpPath, documentFileStr)) != Constants.Numbers.UBRSSuccessCode)
                 {
                     return false;
                 }
 
-                return UBRSUtil.PutFile(Constants.PenChart.UBRSServiceCode, docmentFileStr, "PdfToImageAndPutUBRS") == Constants.Numbers.UBRSSuccessCode;
+                return UBRSUtil.PutFile(Constants.PenChart.UBRSServiceCode, documentFileStr, "PdfToImageAndPutUBRS") == Constants.Numbers.UBRSSuccessCode;
             }
         }
 

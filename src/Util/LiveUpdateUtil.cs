@@ -26,16 +26,16 @@ namespace MPenChartEditor.Util
                     return;
                 }
 
-                var updaterAnotherPathName1 = Path.Combine(Convert.ToString(regKey.GetValue(Constants.LiveUpdate.Names.InstallPath)), $"{Constants.LiveUpdate.AssemblyNames.Updater}_.exe");
-                var currentPathName1 = Path.Combine(Convert.ToString(regKey.GetValue(Constants.LiveUpdate.Names.InstallPath)), $"{Constants.LiveUpdate.AssemblyNames.Updater}.exe");
+                var updaterAnotherPathName = Path.Combine(Convert.ToString(regKey.GetValue(Constants.LiveUpdate.Names.InstallPath)), $"{Constants.LiveUpdate.AssemblyNames.Updater}_.exe");
+                var currentPathName = Path.Combine(Convert.ToString(regKey.GetValue(Constants.LiveUpdate.Names.InstallPath)), $"{Constants.LiveUpdate.AssemblyNames.Updater}.exe");
 
-                if (!File.Exists(updaterAnotherPathName1))
+                if (!File.Exists(updaterAnotherPathName))
                 {
                     return;
                 }
 
-                File.Copy(updaterAnotherPathName1, currentPathName1, true);
-                File.Delete(updaterAnotherPathName1);
+                File.Copy(updaterAnotherPathName, currentPathName, true);
+                File.Delete(updaterAnotherPathName);
             }
         }
         #endregion

@@ -22,12 +22,12 @@ namespace MPenChartEditor.Util
 
             var now = DateTime.UtcNow;
             now = now.AddHours(8);
-            var kind = DateTime.SpecifyKind(DateTime.FromBinary(now.Ticks), DateTimeKind.Utc);
+            var expires = DateTime.SpecifyKind(DateTime.FromBinary(now.Ticks), DateTimeKind.Utc);
             var token = TokenHandler.CreateToken(new SecurityTokenDescriptor
             {
                 Subject = identity,
                 Issuer = "NorlaDor Bearer Token",
-                Expires = kind,
+                Expires = expires,
                 SigningCredentials = new SigningCredentials(SecretKey, SecurityAlgorithms.HmacSha256Signature),
         });
 

@@ -202,21 +202,21 @@ namespace MPenChartEditor.Business.Bridge
             {
                 try
                 {
-                    var stickerImgFilePath = Path.Combine(Constants.Uris.FilesTmpPath, ubrsPath);
-                    var stickerImgDir = Path.GetDirectoryName(stickerImgFilePath);
+                    var imageFilePath = Path.Combine(Constants.Uris.FilesTmpPath, ubrsPath);
+                    var imageDir = Path.GetDirectoryName(imageFilePath);
 
                     // This rejects paths that resolve outside the tmp folder, for example ubrsPath
                     // values containing "..", before anything is written.
-                    if (string.IsNullOrEmpty(stickerImgDir) || !IsUnderTmpPath(stickerImgFilePath))
+                    if (string.IsNullOrEmpty(imageDir) || !IsUnderTmpPath(imageFilePath))
                     {
                         return;
                     }
-                    if (!Directory.Exists(stickerImgDir))
+                    if (!Directory.Exists(imageDir))
                     {
-                        Directory.CreateDirectory(stickerImgDir);
+                        Directory.CreateDirectory(imageDir);
                     }
 
-                    var result = UBRSUtil.GetFile(Constants.PenChart.UBRSServiceCode, ubrsPath, stickerImgFilePath);
+                    var result = UBRSUtil.GetFile(Constants.PenChart.UBRSServiceCode, ubrsPath, imageFilePath);
                     if (result != Constants.Numbers.UBRSSuccessCode)
                     {
                         MessageBox.Show(Constants.Messages.UbrsError);
@@ -243,15 +243,15 @@ namespace MPenChartEditor.Business.Bridge
                 try
                 {
                     var filePath = Path.Combine(Constants.Uris.FilesTmpPath, ubrsPath);
-                    var stickerImgDir = Path.GetDirectoryName(filePath);
+                    var imageDir = Path.GetDirectoryName(filePath);
 
-                    if (string.IsNullOrEmpty(stickerImgDir) || !IsUnderTmpPath(filePath))
+                    if (string.IsNullOrEmpty(imageDir) || !IsUnderTmpPath(filePath))
                     {
                         return;
                     }
-                    if (!Directory.Exists(stickerImgDir))
+                    if (!Directory.Exists(imageDir))
                     {
-                        Directory.CreateDirectory(stickerImgDir);
+                        Directory.CreateDirectory(imageDir);
                     }
                     var result = UBRSUtil.GetFile(Constants.PenChart.UBRSServiceCode, ubrsPath, filePath);
                     if (result != Constants.Numbers.UBRSSuccessCode)

@@ -315,15 +315,15 @@ namespace MPenChartEditor.Business.Bridge
                 using (sourceImage)
                 using (var thumbImg = new Bitmap(width, height))
                 using (var g = Graphics.FromImage(thumbImg))
-                using (var _s = new MemoryStream())
+                using (var memoryStream = new MemoryStream())
                 {
                     g.DrawImage(sourceImage, 0, 0, width, height);
                     // Sets only the DPI metadata. The pixel size stays as computed above.
                     thumbImg.SetResolution(300f, 300f);
-                    thumbImg.Save(_s, ImageFormat.Jpeg);
+                    thumbImg.Save(memoryStream, ImageFormat.Jpeg);
 
                     // The result is always JPEG, whatever the source format.
-                    return Convert.ToBase64String(_s.ToArray()); //문자열로 변환
+                    return Convert.ToBase64String(memoryStream.ToArray()); //문자열로 변환
                 }
             }
             catch (Exception e)

@@ -35,7 +35,7 @@ AND DELETED = 0
 ").FirstOrDefault();
         }
 
-        public int Insert(PenChartDocument penChartConsent)
+        public int Insert(PenChartDocument document)
         {
             return QueryFactory.Execute($@"
 INSERT INTO PenChartDocument (
@@ -51,13 +51,13 @@ INSERT INTO PenChartDocument (
 )
 VALUES (
 {DatabaseUtil.QuotedString(Meta.LoginUserId)},
-{DatabaseUtil.QuotedString(penChartConsent.Type)},
-{DatabaseUtil.QuotedString(penChartConsent.PatientNumber)},
-{DatabaseUtil.QuotedString(penChartConsent.SampleDocID)},
-{DatabaseUtil.QuotedString(penChartConsent.PdfName)},
-{DatabaseUtil.QuotedString(penChartConsent.FileInfo)},
-{DatabaseUtil.QuotedString(penChartConsent.PdfLocation)},
-{DatabaseUtil.QuotedString(penChartConsent.Thumbnail)},
+{DatabaseUtil.QuotedString(document.Type)},
+{DatabaseUtil.QuotedString(document.PatientNumber)},
+{DatabaseUtil.QuotedString(document.SampleDocID)},
+{DatabaseUtil.QuotedString(document.PdfName)},
+{DatabaseUtil.QuotedString(document.FileInfo)},
+{DatabaseUtil.QuotedString(document.PdfLocation)},
+{DatabaseUtil.QuotedString(document.Thumbnail)},
 {DatabaseUtil.QuotedString(DateTime.Now, true)}
 );");
         }
