@@ -80,9 +80,7 @@ namespace MPenChartEditor.Util
                 memoryStream.Close();
                 cryptoStream.Close();
 
-                var returnString = Encoding.Unicode.GetString(plainTextBytes, 0, decryptedLength);
-
-                return returnString;
+                return Encoding.Unicode.GetString(plainTextBytes, 0, decryptedLength);
             }
             catch (Exception ex)
             {

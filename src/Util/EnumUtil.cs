@@ -13,7 +13,6 @@ namespace MPenChartEditor.Util
             var enumType = typeof(T);
             var name = Enum.GetNames(enumType)
                 .Where(d => d.Equals(enumValueAsString, StringComparison.CurrentCultureIgnoreCase))
-                .Select(s => s)
                 .FirstOrDefault();
 
             if (string.IsNullOrEmpty(name))
@@ -21,7 +20,7 @@ namespace MPenChartEditor.Util
                 return string.Empty;
             }
 
-            var customAttributes = (enumType.GetField(name)).GetCustomAttributes(typeof(DescriptionAttribute), false);
+            var customAttributes = enumType.GetField(name).GetCustomAttributes(typeof(DescriptionAttribute), false);
 
             return customAttributes.Length == 0 ? name : ((DescriptionAttribute)customAttributes[0]).Description;
         }
@@ -86,13 +85,13 @@ namespace MPenChartEditor.Util
                     continue;
                 }
 
-                if (Convert.ToInt32((T)enumField.GetValue(null)).ToString() == value)
+                if (Convert.ToInt32(enumField.GetValue(null)).ToString() == value)
                 {
                     return (T)enumField.GetValue(null);
                 }
             }
 
-            throw new ArgumentException(@"Not found", $@"Argument Value : {value}");
+            throw new ArgumentException(Messages.NotFound, $@"Argument Value : {value}");
         }
 
         public static T GetNoneOrDefault()

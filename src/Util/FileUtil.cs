@@ -227,7 +227,7 @@ namespace MPenChartEditor.Util
         {
             try
             {
-                using (System.Drawing.Image img = System.Drawing.Image.FromFile(imageSourceFullFilePathName))
+                using (Image img = Image.FromFile(imageSourceFullFilePathName))
                 {
                     if (img.Height <= Constants.Numbers.ThumbMaxSize && img.Width <= Constants.Numbers.ThumbMaxSize)
                     {

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using MPenChartEditor.Business.Workflow;
@@ -16,8 +18,8 @@ namespace MPenChartEditor.Business.Bridge
     /// Exposed to the list page's script through COM. The public method names and signatures form
     /// the script-facing contract.
     /// </summary>
-    [System.Runtime.InteropServices.ClassInterface(System.Runtime.InteropServices.ClassInterfaceType.AutoDual)]
-    [System.Runtime.InteropServices.ComVisible(true)]
+    [ClassInterface(ClassInterfaceType.AutoDual)]
+    [ComVisible(true)]
     public class ListBridge
     {
         private readonly PenChartWorkflow _penChartWorkflow;
@@ -37,7 +39,7 @@ namespace MPenChartEditor.Business.Bridge
                 // Only the exact lowercase "asc" sorts ascending. Any other value, including null,
                 // sorts descending.
                 var isOrderByAsc = "asc".Equals(orderDir);
-                var documentList = JsonConvert.DeserializeObject<System.Collections.Generic.List<DocumentList>>(docListJson);
+                var documentList = JsonConvert.DeserializeObject<List<DocumentList>>(docListJson);
 
                 if (!string.IsNullOrEmpty(searchWord))
                 {
@@ -130,11 +132,11 @@ namespace MPenChartEditor.Business.Bridge
                 }
                 // Only one new-document form is allowed at a time. If one is already open, it is
                 // brought forward instead of opening another.
-                foreach (var form in Application.OpenForms)
+                foreach (Form form in Application.OpenForms)
                 {
-                    if (typeof(FormNewDocument).Name.Equals(((Form) form).Name))
+                    if (typeof(FormNewDocument).Name.Equals(form.Name))
                     {
-                        ((FormNewDocument) form).BringToFront();
+                        form.BringToFront();
                         return;
                     }
                 }

@@ -341,10 +341,10 @@ namespace MPenChartEditor.Business.Bridge
         {
             try
             {
-                string name = _mainForm.GetArgument().UserId;
+                string userId = _mainForm.GetArgument().UserId;
                 var options = new QueryOptions()
                 {
-                    Filter = new { CreatedUserID = name },
+                    Filter = new { CreatedUserID = userId },
                     OrderBy = "ID DESC"
                 };
                 return JsonConvert.SerializeObject(_penChartWorkflow.GetCategories(options));
@@ -360,10 +360,10 @@ namespace MPenChartEditor.Business.Bridge
         {
             try
             {
-                string name = _mainForm.GetArgument().UserId;
+                string userId = _mainForm.GetArgument().UserId;
                 var options = new QueryOptions()
                 {
-                    Filter = new { CreatedUserID = name },
+                    Filter = new { CreatedUserID = userId },
                     OrderBy = "usedAt DESC",
                     Limit = 4,
                     Offset = 0
@@ -437,7 +437,7 @@ namespace MPenChartEditor.Business.Bridge
                                 height = image.Height,
                                 type = type
                             }
-                            ); ;
+                            );
                         }
                     }
                 }
@@ -499,17 +499,17 @@ namespace MPenChartEditor.Business.Bridge
         {
             try
             {
-                string name = _mainForm.GetArgument().UserId; 
-                StickerCategory group = JsonConvert.DeserializeObject<StickerCategory>(json);
+                string userId = _mainForm.GetArgument().UserId; 
+                StickerCategory category = JsonConvert.DeserializeObject<StickerCategory>(json);
                 // The creator is always set to the current user, whatever the page sent.
-                group.CreatedUserID = name;
-                int categoryId = _penChartWorkflow.PostCategory(group);
+                category.CreatedUserID = userId;
+                int categoryId = _penChartWorkflow.PostCategory(category);
                 // An id above zero means the row was created. It is read back so the page gets the
                 // stored values. Otherwise the page gets "".
                 if (categoryId > 0)
                 {                    
-                    group = _penChartWorkflow.GetCategory(categoryId);
-                    return JsonConvert.SerializeObject(group);
+                    category = _penChartWorkflow.GetCategory(categoryId);
+                    return JsonConvert.SerializeObject(category);
                 }
                 return "";
             }
@@ -523,17 +523,17 @@ namespace MPenChartEditor.Business.Bridge
         {
             try
             {
-                string name = _mainForm.GetArgument().UserId;
+                string userId = _mainForm.GetArgument().UserId;
                 List<string> list = JsonConvert.DeserializeObject<List<string>>(json);
                 // Images are deleted one at a time. If one throws, earlier deletions remain and 0
                 // is returned.
                 list.ForEach(id =>
                 {
-                    var group = new StickerImage();
-                    group.Id = id;
-                    group.CreatedUserID = name;
-                    group.CategoryId = categoryId;
-                    _penChartWorkflow.DeleteCategoryImage(group);
+                    var sticker = new StickerImage();
+                    sticker.Id = id;
+                    sticker.CreatedUserID = userId;
+                    sticker.CategoryId = categoryId;
+                    _penChartWorkflow.DeleteCategoryImage(sticker);
                 });
                 // 1 means the loop ran to the end, not how many rows were deleted.
                 return 1;
@@ -549,10 +549,10 @@ namespace MPenChartEditor.Business.Bridge
         {
             try
             {
-                string name = _mainForm.GetArgument().UserId;
+                string userId = _mainForm.GetArgument().UserId;
                 var options = new QueryOptions()
                 {
-                    Filter = new { CreatedUserID = name, categoryId },
+                    Filter = new { CreatedUserID = userId, categoryId },
                     OrderBy = "usedAt DESC"
                 };
                 return JsonConvert.SerializeObject(_penChartWorkflow.GetStickersByCategoryId(options));
@@ -568,9 +568,9 @@ namespace MPenChartEditor.Business.Bridge
         {
             try
             {
-                string name = _mainForm.GetArgument().UserId;
+                string userId = _mainForm.GetArgument().UserId;
                 StickerCategory category = JsonConvert.DeserializeObject<StickerCategory>(json);
-                category.CreatedUserID = name;
+                category.CreatedUserID = userId;
                 int categoryId = _penChartWorkflow.UpdateCategory(category);
                 if (categoryId > 0)
                 {
@@ -595,10 +595,10 @@ namespace MPenChartEditor.Business.Bridge
         {
             try
             {
-                string name = _mainForm.GetArgument().UserId;
+                string userId = _mainForm.GetArgument().UserId;
 
                 StickerCategory deleteStickerCategory = JsonConvert.DeserializeObject<StickerCategory>(json);
-                deleteStickerCategory.CreatedUserID = name;
+                deleteStickerCategory.CreatedUserID = userId;
 
                 int deleteCount = _penChartWorkflow.DeleteCategory(deleteStickerCategory);
 
@@ -622,10 +622,10 @@ namespace MPenChartEditor.Business.Bridge
         {
             try
             {
-                string name = _mainForm.GetArgument().UserId;
+                string userId = _mainForm.GetArgument().UserId;
 
                 StickerImage insertSticker = JsonConvert.DeserializeObject<StickerImage>(json);
-                insertSticker.CreatedUserID = name;
+                insertSticker.CreatedUserID = userId;
 
                 int insertCount = _penChartWorkflow.PostSticker(insertSticker);
 
@@ -707,13 +707,13 @@ namespace MPenChartEditor.Business.Bridge
                     DateTime.Now
                 ) + ".png";
 
-                string ubrsPath = Path.Combine(session.FolderName, session.Id.ToString(), name); // /images/xxxx.png
+                string ubrsPath = Path.Combine(session.FolderName, session.Id, name); // /images/xxxx.png
                 string localPath = Path.Combine(Constants.Uris.FilesTmpPath, ubrsPath);
 
                 // The Thumb prefix goes on the file name, so the thumbnail sits in the same folder
                 // as the original.
                 string thumbPath = Constants.PenChart.Thumb + name;
-                string ubrsThumbPath = Path.Combine(session.FolderName, session.Id.ToString(), thumbPath); // /images/xxxx.png
+                string ubrsThumbPath = Path.Combine(session.FolderName, session.Id, thumbPath); // /images/xxxx.png
                 string localThumbPath = Path.Combine(Constants.Uris.FilesTmpPath, ubrsThumbPath);
 
                 // FolderName and Id come from the page, so both target paths are checked before
@@ -736,7 +736,7 @@ namespace MPenChartEditor.Business.Bridge
 
                 // A nonzero result means the upload failed. The local file is kept, and no message
                 // goes to the page.
-                if (UBRSUtil.PutFile("MPenChart", ubrsPath, localPath, "FinishSave") != 0)
+                if (UBRSUtil.PutFile(Constants.PenChart.UBRSServiceCode, ubrsPath, localPath, "FinishSave") != Constants.Numbers.UBRSSuccessCode)
                 {
                     LogService.Instance.Info("[Finish] UBRS 저장 실패 " + key);
                     return;
@@ -746,13 +746,13 @@ namespace MPenChartEditor.Business.Bridge
 
                 // Runs only after the original is stored. If it fails, the original stays on the
                 // store and the page is not told.
-                if (!CreateThumbnail(localPath, localThumbPath, System.Drawing.Imaging.ImageFormat.Png))
+                if (!CreateThumbnail(localPath, localThumbPath, ImageFormat.Png))
                 {
                     LogService.Instance.Info("[Finish] 썸네일 생성 실패 " + key);
                     return;
                 }
 
-                if (UBRSUtil.PutFile("MPenChart", ubrsThumbPath, localThumbPath, "FinishThumb") != 0)
+                if (UBRSUtil.PutFile(Constants.PenChart.UBRSServiceCode, ubrsThumbPath, localThumbPath, "FinishThumb") != Constants.Numbers.UBRSSuccessCode)
                 {
                     Console.WriteLine("❌ 썸네일 UBRS 실패");
                     LogService.Instance.Info("[Finish] 썸네일 UBRS 실패 " + key);
@@ -773,7 +773,7 @@ namespace MPenChartEditor.Business.Bridge
                             ubrs_path = ubrsPath,
                             ubrs_path_thumb = CryptUtil.EncryptString(ubrsThumbPath), //copyThumbToUBRS param ArchPath
                             ubrs_path_thumb_path = ubrsThumbPath,
-                        }); ;
+                        });
                     
             }
             catch (Exception ex)

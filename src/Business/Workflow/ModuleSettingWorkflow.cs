@@ -66,7 +66,7 @@ namespace MPenChartEditor.Business.Workflow
                     var stream = Assembly.GetExecutingAssembly()
                                      .GetManifestResourceStream($"MPenChartEditor.Database.Query.{file}") ??
                                  throw new FileNotFoundException("파일이 존재하지 않습니다.", file);
-                    var query = new System.IO.StreamReader(stream).ReadToEnd();
+                    var query = new StreamReader(stream).ReadToEnd();
                     LogService.Instance.Info($"Ready to run this query file : {file}");
 
                     if (file.Contains(ChangeSchema))
@@ -168,10 +168,8 @@ namespace MPenChartEditor.Business.Workflow
         /// <returns>음수(source 더 큼) | 0(같음) | 양수(target 더 큼)</returns>
         public static int CompareQueryFileSequence(string target, string source, char separator = '-')
         {
-            string[] targetSplit, sourceSplit;
-
-            targetSplit = target.Split(separator);
-            sourceSplit = source.Split(separator);
+            var targetSplit = target.Split(separator);
+            var sourceSplit = source.Split(separator);
 
             return Convert.ToDouble(targetSplit[0]).CompareTo(Convert.ToDouble(sourceSplit[0]));
 

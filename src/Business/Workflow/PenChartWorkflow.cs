@@ -483,7 +483,7 @@ namespace MPenChartEditor.Business.Workflow
                 File.Copy(filePathName, filePath, true);
 
                 // 파일을 저장하면서 Thumbnail을 먼저 만든다.
-                var thumbnailFileName = $"{Common.Constants.PenChart.Thumb}{saveFileName}";
+                var thumbnailFileName = $"{PenChart.Thumb}{saveFileName}";
                 var thumbnailUBRSFilePathName = Path.Combine(dirName, thumbnailFileName);
                 var thumbnailFilePath = Path.Combine(Uris.FilesTmpPath, thumbnailUBRSFilePathName);
                 var thumbnailDirectory = Path.GetDirectoryName(thumbnailFilePath);
@@ -501,14 +501,14 @@ namespace MPenChartEditor.Business.Workflow
                 }
 
                 // UBRS에 파일을 올린다.
-                var originImageResult = UBRSUtil.PutFile(Common.Constants.PenChart.UBRSServiceCode, ubrsFilePathName, "SavePenChartImage");
+                var originImageResult = UBRSUtil.PutFile(PenChart.UBRSServiceCode, ubrsFilePathName, "SavePenChartImage");
 
                 if (originImageResult != Numbers.UBRSSuccessCode)
                 {
                     return false;
                 }
 
-                var thumbnailImageResult = UBRSUtil.PutFile(Common.Constants.PenChart.UBRSServiceCode, thumbnailUBRSFilePathName, "SavePenChartImage");
+                var thumbnailImageResult = UBRSUtil.PutFile(PenChart.UBRSServiceCode, thumbnailUBRSFilePathName, "SavePenChartImage");
 
                 if (thumbnailImageResult != Numbers.UBRSSuccessCode)
                 {

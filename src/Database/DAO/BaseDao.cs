@@ -102,7 +102,7 @@ namespace MPenChartEditor.Database.DAO
         public virtual T GetById(int Id)
         {
             return QueryFactory.Get<T>($"SELECT * FROM {TableName} WHERE Id = {DatabaseUtil.QuotedString(Id)}")
-                .FirstOrDefault<T>();
+                .FirstOrDefault();
         }
 
         public virtual IEnumerable<T> GetAll(QueryOptions options)

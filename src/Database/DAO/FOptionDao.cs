@@ -85,7 +85,7 @@ namespace MPenChartEditor.Database.DAO
 
         private static string GetAllQuery()
         {
-            return $"SELECT SETUPROOM, SETUPUSER, SETUPSECT, SETUPVALUE FROM FOPTION;";
+            return "SELECT SETUPROOM, SETUPUSER, SETUPSECT, SETUPVALUE FROM FOPTION;";
         }
 
         private static void CheckParameter(FOption entity)

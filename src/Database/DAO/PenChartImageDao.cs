@@ -4,7 +4,6 @@ using MPenChartEditor.Util;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static System.Net.Mime.MediaTypeNames;
 
 namespace MPenChartEditor.Database.DAO
 {

@@ -19,7 +19,7 @@ namespace MPenChartEditor.Database.DAO
 
         private static string GetAllQuery()
         {
-            return $"SELECT * FROM PenChartSampleDoc;";
+            return "SELECT * FROM PenChartSampleDoc;";
         }
     }
 }

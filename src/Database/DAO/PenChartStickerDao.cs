@@ -15,7 +15,9 @@ namespace MPenChartEditor.Database.DAO
 
         public IEnumerable<StickerImage> GetAllDefault()
         {
-            return QueryFactory.Get<StickerImage>("\r\nSELECT * FROM PenChartDefaultSticker\r\n");
+            return QueryFactory.Get<StickerImage>(@"
+SELECT * FROM PenChartDefaultSticker
+");
         }
 
         public virtual int UpdateUsedAt(StickerImage entity, bool isDefault)

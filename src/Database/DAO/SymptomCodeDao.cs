@@ -8,7 +8,7 @@ namespace MPenChartEditor.Database.DAO
     {
         public IEnumerable<SymptomCode> GetAll()
         {
-            return QueryFactory.Get<SymptomCode>($"SELECT * FROM SYMPTOMCODE");
+            return QueryFactory.Get<SymptomCode>("SELECT * FROM SYMPTOMCODE");
         }
     }
 }
