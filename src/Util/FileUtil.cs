@@ -150,7 +150,7 @@ namespace MPenChartEditor.Util
             }
 
             var pdfFileStr = Path.Combine(Constants.Uris.FilesTmpPath, $"{ubrsFilePathName}.pdf");
-            var documentFileStr = $"{ubrsFilePathName}.jpg";
+            var thumbnailFileStr = $"{ubrsFilePathName}.jpg";
 
             try
             {
@@ -191,8 +191,8 @@ namespace MPenChartEditor.Util
                         {
                             g.DrawImage(imgSaved, 0, 0, newWidth, newHeight);
                             thumb.SetResolution(Constants.Numbers.ThumbDpi, Constants.Numbers.ThumbDpi);
-                            thumb.Save(Path.Combine(Constants.Uris.FilesTmpPath, documentFileStr), ImageFormat.Jpeg);
-                            var returnCode = UBRSUtil.PutFile(Constants.PenChart.UBRSServiceCode, documentFileStr, "PdfToImageAndPutUBRS");
+                            thumb.Save(Path.Combine(Constants.Uris.FilesTmpPath, thumbnailFileStr), ImageFormat.Jpeg);
+                            var returnCode = UBRSUtil.PutFile(Constants.PenChart.UBRSServiceCode, thumbnailFileStr, "PdfToImageAndPutUBRS");
 
                             if (returnCode != Constants.Numbers.UBRSSuccessCode)
                             {
@@ -214,12 +214,12 @@ namespace MPenChartEditor.Util
             {
                 LogService.Instance.Error(ex);
 
-                if (UBRSUtil.GetFile(Constants.PenChart.UBRSServiceCode, oldThumbUbrsPathName, Path.Combine(Constants.Uris.FilesTmpPath, documentFileStr)) != Constants.Numbers.UBRSSuccessCode)
+                if (UBRSUtil.GetFile(Constants.PenChart.UBRSServiceCode, oldThumbUbrsPathName, Path.Combine(Constants.Uris.FilesTmpPath, thumbnailFileStr)) != Constants.Numbers.UBRSSuccessCode)
                 {
                     return false;
                 }
 
-                return UBRSUtil.PutFile(Constants.PenChart.UBRSServiceCode, documentFileStr, "PdfToImageAndPutUBRS") == Constants.Numbers.UBRSSuccessCode;
+                return UBRSUtil.PutFile(Constants.PenChart.UBRSServiceCode, thumbnailFileStr, "PdfToImageAndPutUBRS") == Constants.Numbers.UBRSSuccessCode;
             }
         }
 
